@@ -690,7 +690,7 @@ namespace AmpMonitor.Device {
 				NowSensing = request.SensingDsp,
 				RecoveryEnable = request.RecoveryDsp,
 				RecoveryTime = -1 / ( Math.Log ( 1 - CruncherEx.FromCobraNet ( request.RecoveryTimeDsp, 31 ) ) * BlockRate ),
-				ResponseTime = 1 / ( CruncherEx.FromCobraNet ( request.GainStepDsp, 26 ) * 20 * Math.Log10 ( 2 ) ) / ( 20 / BlockRate ),
+				ResponseTime = 1 / ( CruncherEx.FromCobraNet ( request.GainStepDsp, 26 ) * 20 * Math.Log10 ( 2 ) ) * ( 20 / BlockRate ),
 				SideThreshold = Math.Log10 ( CruncherEx.FromCobraNet ( request.ThresholdDsp, 31 ) ) * 10 + HeadRoom,
 				TargetLevel = CruncherEx.FromCobraNet ( request.TargetLevelDsp, 26 ) * 10 * Math.Log10 ( 2 ) + HeadRoom
 			};
@@ -729,7 +729,7 @@ namespace AmpMonitor.Device {
 
 			foreach( double ms in request.MSHold ) {
 				double newValue = ( ms == ( -100 ) ) ? 0.000000000001 : Math.Pow ( 10.0, ( ms - hrdb ) / 10.0 );
-				response.RMS.Add ( newValue );
+				response.RMSHold.Add ( newValue );
 			}
 
 			foreach( double pk in request.PK ) {
@@ -785,7 +785,7 @@ namespace AmpMonitor.Device {
 			response.MaxGain = CruncherEx.FromCobraNet ( request.MaxGainDSP, 23 );
 			response.Bypass = CruncherEx.FromCobraNet ( request.BypassDSP, 0 );
 			response.MinGain = CruncherEx.FromCobraNet ( request.MinGainDSP, 23 );
-			response.ResponseTime = request.ResponseTimeDSP * BlockRate / 20;
+			response.ResponseTime = 20 / ( CruncherEx.FromCobraNet ( request.ResponseTimeDSP, 23 ) * BlockRate );
 
 			return ( response );
 		}

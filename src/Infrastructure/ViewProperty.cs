@@ -118,7 +118,7 @@ namespace AmpMonitor.Infrastructure
 
 			// Not on the Ui thread..
 			if (dispatcher != Dispatcher.CurrentDispatcher)
-				dispatcher.Invoke(new Action(() => mAction()));
+				dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => mAction()));
 
 			// Is on Ui thread
 			else mAction();

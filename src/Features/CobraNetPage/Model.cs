@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.Collections.ObjectModel;
 using System.Linq;
 using AmpMonitor.Device.Commands;

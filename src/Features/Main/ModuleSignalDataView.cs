@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using AmpMonitor.Device;
 using AmpMonitor.Device.Commands;
 using AmpMonitor.Events;
@@ -64,9 +65,8 @@ namespace AmpMonitor.Features.Main
 
             SetDefaults();
 
-            // Only attenuation and signal messages are subscribed, so the ConnectionMessage
-            // handler is never attached here.
             DeviceMessageBus.AsObservable<AttenuationMessage>().Do(Handle).Subscribe();
+            DeviceMessageBus.AsObservable<ConnectionMessage>().Do(Handle).Subscribe();
             DeviceMessageBus.AsObservable<ModuleSignalMessage>().Do(Handle).Subscribe();
         }
 
@@ -87,7 +87,7 @@ namespace AmpMonitor.Features.Main
         private void Handle(ConnectionMessage info)
         {
             // Any connection state other than Connected resets the display to its defaults.
-            if (info.ConnectionEvent != ConnectionEvent.Connected)
+            if (info.ConnectionEvent != ConnectionEventType.Connected)
                 SetDefaults();
         }
 

@@ -1,6 +1,7 @@
 namespace AmpMonitor.Features.Main
 {
     using System;
+    using System.Reactive.Linq;
     using AmpMonitor.Events;
 
     using AmpMonitor.Infrastructure;

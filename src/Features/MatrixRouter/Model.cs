@@ -1,6 +1,7 @@
 namespace AmpMonitor.Features.MatrixRouter
 {
     using System;
+    using System.Reactive.Linq;
     using AmpMonitor.Events;
     using AmpMonitor.Device.DspElements;
 

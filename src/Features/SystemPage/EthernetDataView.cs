@@ -1,6 +1,7 @@
 namespace AmpMonitor.Features.SystemPage
 {
     using System;
+    using System.Reactive.Linq;
     using AmpMonitor.Events;
     using AmpMonitor.Device.Commands;
     using AmpMonitor.Infrastructure;

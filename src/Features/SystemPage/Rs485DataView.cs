@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using AmpMonitor.Device;
 using AmpMonitor.Device.Commands;
 using AmpMonitor.Device.DspElements;
@@ -49,12 +50,14 @@ namespace AmpMonitor.Features.SystemPage
                     // The device value is mapped to a list index; 0 stays 0 and larger values move
                     // down by one.
                     BridgeStatus.UpdateValue = GetBridgeIndex(Convert.ToInt32(info.Data));
+                    DspProcessor.GetInstance().Rs485Bridge = BridgeStatus.Value;
                     break;
                 case "rs485Address":
                     Address.UpdateValue = Update485Address(info.Data);
                     break;
                 case "rs485Master":
                     PortMode.UpdateValue = Convert.ToInt32(info.Data);
+                    DspProcessor.GetInstance().Rs485Master = PortMode.Value;
                     break;
                 case "serialTxMAC":
                     // The device may send parts without leading zeros; they are rewritten as
@@ -111,6 +114,7 @@ namespace AmpMonitor.Features.SystemPage
             const string command = "rs485Bridge";
             string message = string.Format("{0} {1}", command, GetBridgeValue(BridgeStatus.Value));
             CommandBus.Execute(new SimpleHmiSetCommand(message));
+            DspProcessor.GetInstance().Rs485Bridge = BridgeStatus.Value;
         }
 
         /// <summary>
@@ -137,6 +141,7 @@ namespace AmpMonitor.Features.SystemPage
             string message = string.Format("{0} {1}", command, PortMode.Value);
             CommandBus.Execute(new SimpleHmiSetCommand(message),
                 new SimpleHmiGetCommand(command));
+            DspProcessor.GetInstance().Rs485Master = PortMode.Value;
         }
 
         /// <summary>

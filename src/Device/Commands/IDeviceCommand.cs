@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AmpMonitor.Device.Commands
+{
+    public interface IDeviceCommand
+    {
+        IEnumerable<byte> CommandData { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AmpMonitor.Events
+{
+    public enum ConnectionEventType
+    {
+        Connected,
+        Disconnected
+    }
+}

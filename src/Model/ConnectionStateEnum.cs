@@ -1,0 +1,8 @@
+namespace AmpMonitor.Model
+{
+    public enum ConnectionStateEnum
+    {
+        Disconnected,
+        Connected
+    }
+}
