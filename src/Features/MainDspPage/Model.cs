@@ -53,14 +53,11 @@ namespace AmpMonitor.Features.MainDspPage
       int offset;
       if(!int.TryParse(info.FirstArgument, out offset)) return;
 
-      int data;
-      if(!int.TryParse(info.Data, out data)) return;
-
       // The first channel with a matching offset takes the reading.
       var channel = Array.IndexOf(mMeterOffsets, offset);
       if(channel < 0) return;
 
-      mMeters[channel].UpdateValue = Cruncher.GetInstance().UncrunchGain(data);
+      mMeters[channel].UpdateValue = Cruncher.GetInstance().UncrunchGain(info.Data.ToInt());
     }
   }
 }
