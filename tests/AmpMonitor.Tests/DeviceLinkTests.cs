@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using AmpMonitor.Device;
 using AmpMonitor.Device.Commands;
 using AmpMonitor.Device.DspElements;
@@ -32,6 +33,23 @@ namespace AmpMonitor.Tests
             CommandBus.Execute(new AuxCommand(4));
 
             Assert.Equal("9004", mAmp.Expect("900"));
+        }
+
+        [Fact]
+        public void StatusPollRunsOnlyWhileExecuting()
+        {
+            var polls = 0;
+            var poller = new ActionPoller(() => Interlocked.Increment(ref polls), 10);
+            Thread.Sleep(50);
+            Assert.Equal(0, polls);
+
+            poller.SetStateToExecute();
+            AmplifierLink.WaitFor(() => polls > 2);
+            poller.SetStateToClose();
+            var closedAt = polls;
+            Thread.Sleep(50);
+
+            Assert.InRange(polls, closedAt, closedAt + 1);
         }
 
         [Fact]
@@ -68,7 +86,8 @@ namespace AmpMonitor.Tests
             // standby; module 1 at 40 degrees with DC fault 1, bridged and mute 2.
             mAmp.Reply("8 2F4646461000D221231042230000230000230000");
 
-            AmplifierLink.WaitFor(() => model.FaultStatus.OverVoltage.Value == TriStateEnum.Red);
+            AmplifierLink.WaitFor(() => model.ModuleStatus[0].Mute2.Value == TriStateEnum.Green);
+            Assert.Equal(TriStateEnum.Red, model.FaultStatus.OverVoltage.Value);
             Assert.Equal(TriStateEnum.Off, model.FaultStatus.OverCurrent.Value);
             Assert.Equal(TriStateEnum.Off, model.FaultStatus.Standby.Value);
             var signals = model.ModuleSignals[0];
@@ -78,7 +97,6 @@ namespace AmpMonitor.Tests
             Assert.Equal(TriStateEnum.Green, status.DcFault1.Value);
             Assert.Equal(TriStateEnum.Off, status.DcFault2.Value);
             Assert.Equal(TriStateEnum.Green, status.BridgeMode.Value);
-            Assert.Equal(TriStateEnum.Green, status.Mute2.Value);
             Assert.Equal(TriStateEnum.Off, model.ModuleStatus[1].DcFault1.Value);
         }
 
@@ -93,10 +111,10 @@ namespace AmpMonitor.Tests
 
             mAmp.Reply("8 142" + Swap(swapped));
 
-            AmplifierLink.WaitFor(() => view.Output1Voltage.Value == 32);
+            AmplifierLink.WaitFor(() => view.Input2PreSignal.Value == -51.75);
             Assert.Equal(0.0, view.Input1PreSignal.Value, 6);
             Assert.Equal(16, view.Output1Current.Value);
-            Assert.Equal(-51.75, view.Input2PreSignal.Value, 6);
+            Assert.Equal(32, view.Output1Voltage.Value);
             Assert.Equal(0, data.Output1Voltage.Value);
         }
 
@@ -109,9 +127,9 @@ namespace AmpMonitor.Tests
             // Channel 1 at level 207 (0 dB), channel 2 at 0, the rest at 0xCF.
             mAmp.Reply("8 30F" + Swap("CF00CFCFCFCFCFCF"));
 
-            AmplifierLink.WaitFor(() => module1.Level1.Value == 0.0);
+            AmplifierLink.WaitFor(() => module4.Level2.Value == 0.0);
+            Assert.Equal(0.0, module1.Level1.Value, 6);
             Assert.Equal(-51.75, module1.Level2.Value, 6);
-            Assert.Equal(0.0, module4.Level2.Value, 6);
 
             module4.Level1.Value = 6;
 
