@@ -66,6 +66,7 @@ namespace AmpMonitor.Device
         /// </summary>
         public void DisconnectFromDevice()
         {
+            if (this.mFs == null) return;
             this.SendCommand(new DisconnectCommand());
             this.mFs.Disconnect();
             this.UnWireEvents();

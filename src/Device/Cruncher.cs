@@ -617,9 +617,9 @@ namespace AmpMonitor.Device {
 			// Divides the raw value by 2^31 to get a power fraction, then adds headroom back.
 			response.BackgroundLevel = 10 * Math.Log10( request.NoiseDSP * 1.0 / 2147483648.0 ) + HeadRoom;
 
-			// A zero NomGainIndDSP reports 0 dB. Otherwise the noise gain is negated before the
-			// logarithm, so it must be negative there.
-			response.MicGain = ( request.NomGainIndDSP != 0 ) ? 20 * Math.Log10 ( -CruncherEx.FromCobraNet ( request.NoiseGainDSP, 23 ) ) : 0;
+			// A zero NomGainIndDSP reports 0 dB; otherwise the mic gain is the NOM gain indicator
+			// in dB.
+			response.MicGain = ( request.NomGainIndDSP != 0 ) ? 20 * Math.Log10 ( CruncherEx.FromCobraNet ( request.NomGainIndDSP, 23 ) ) : 0;
 
 			response.MicThreshold = Math.Log10 ( CruncherEx.FromCobraNet ( request.MicThresholdDSP, 31 ) ) * 20 + HeadRoom;
 

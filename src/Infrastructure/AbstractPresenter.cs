@@ -34,6 +34,10 @@ namespace AmpMonitor.Infrastructure
 
         public virtual void Dispose()
         {
+            // Closing the window re-enters Dispose through the Closed handler, so only the first
+            // call goes on.
+            if (mIsDisposed) return;
+            mIsDisposed = true;
             View.Close();
             mDisposed();
         }
@@ -100,6 +104,8 @@ namespace AmpMonitor.Infrastructure
         /// </summary>
         private Action mDisposed = () =>
         {};
+
+        private bool mIsDisposed;
 
         #endregion
     }

@@ -12,6 +12,10 @@ namespace AmpMonitor.Infrastructure
 	public class ViewProperty<T> : INotifyPropertyChanged
 	{
 		private readonly Action mAction;
+		/// <summary>
+		/// The dispatcher of the thread that created the property, normally the UI thread.
+		/// </summary>
+		private readonly Dispatcher mDispatcher = Dispatcher.CurrentDispatcher;
 		private PropertyChangedEventHandler mPropertyChanged = delegate { };
 		private T mValue;
 
@@ -112,9 +116,8 @@ namespace AmpMonitor.Infrastructure
 
 		private void ExecuteAction()
 		{
-			// CurrentDispatcher is the calling thread's own dispatcher, so this comparison always
-			// matches and the action runs inline.
-			var dispatcher = Dispatcher.CurrentDispatcher;
+			// The action runs on the creating thread: inline there, marshalled from any other.
+			var dispatcher = mDispatcher;
 
 			// Not on the Ui thread..
 			if (dispatcher != Dispatcher.CurrentDispatcher)

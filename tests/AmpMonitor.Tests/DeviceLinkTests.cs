@@ -83,10 +83,12 @@ namespace AmpMonitor.Tests
             var model = new MainModel(4);
 
             // Four modules; 4.7 V, 14.1 V, option 1 Vcc 27.05, 35 degrees; over-voltage; not in
-            // standby; module 1 at 40 degrees with DC fault 1, bridged and mute 2.
-            mAmp.Reply("8 2F4646461000D221231042230000230000230000");
+            // standby; module 1 at 40 degrees with DC fault 1, bridged and mute 2; module 2 with a
+            // short on channel 2.
+            mAmp.Reply("8 2F4646461000D221231042238000230000230000");
 
-            AmplifierLink.WaitFor(() => model.ModuleStatus[0].Mute2.Value == TriStateEnum.Green);
+            AmplifierLink.WaitFor(() => model.ModuleStatus[1].ShortCircuit2.Value == TriStateEnum.Green);
+            Assert.Equal(TriStateEnum.Green, model.ModuleStatus[0].Mute2.Value);
             Assert.Equal(TriStateEnum.Red, model.FaultStatus.OverVoltage.Value);
             Assert.Equal(TriStateEnum.Off, model.FaultStatus.OverCurrent.Value);
             Assert.Equal(TriStateEnum.Off, model.FaultStatus.Standby.Value);
@@ -98,6 +100,7 @@ namespace AmpMonitor.Tests
             Assert.Equal(TriStateEnum.Off, status.DcFault2.Value);
             Assert.Equal(TriStateEnum.Green, status.BridgeMode.Value);
             Assert.Equal(TriStateEnum.Off, model.ModuleStatus[1].DcFault1.Value);
+            Assert.Equal(TriStateEnum.Off, model.ModuleStatus[1].ShortCircuit1.Value);
         }
 
         [Fact]
@@ -172,6 +175,11 @@ namespace AmpMonitor.Tests
             model.Rs485Data.MacAddress.Value = "01:23:45:67:89:AB";
             model.Rs485Data.UpdateMacAddress();
             Assert.Equal("11serialTxMAC 23016745AB89000000000000", mAmp.Expect("11serialTxMAC"));
+            mAmp.Expect("11serialRxMAC");
+
+            model.Rs485Data.MacAddress.Value = "0123456789AB";
+            model.Rs485Data.UpdateMacAddress();
+            Assert.Equal("10serialTxMAC", mAmp.Expect("1"));
 
             model.EthernetData.IpAddress.Value = "127.0.0.300";
             model.EthernetData.UpdateIpAddress();
@@ -227,6 +235,9 @@ namespace AmpMonitor.Tests
 
             status.ConductorPriority.Value = 5;
             Assert.Equal("11conductorPriority 5", mAmp.Expect("11conductor"));
+
+            new CobraNetModel(2, 8).SampleRate.Value = 1;
+            Assert.Equal("11modeRateControl 1281", mAmp.Expect("11modeRate"));
         }
 
         private static string Swap(string s)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using AmpMonitor.Device;
 using AmpMonitor.Device.DspElements;
@@ -97,6 +98,7 @@ namespace AmpMonitor.Tests
             new RouterModel().SetOutput(3, 5);
             ExpectSet(mDsp.MatrixRouter.OutputSelect[2], 5);
             Assert.Equal(5, new RouterModel().GetOutputValue(3));
+            Assert.Equal(24, mDsp.MatrixRouter.MeterInput.Select(m => m.offset).Distinct().Count());
         }
 
         [Fact]
@@ -112,6 +114,8 @@ namespace AmpMonitor.Tests
             mDsp.MatrixRouter.OutputSelect[5].val = 7;
             mDsp.SineGen.Freq = 440;
 
+            // The device reads and writes numbers with a decimal point whatever the user's locale.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
             var preset = mDsp.SendDspPreset(0, PresetSendType.SendToSocket);
 
             Assert.Equal("preset", preset.Substring(12, 6));
@@ -119,6 +123,7 @@ namespace AmpMonitor.Tests
             var controlLength = int.Parse(preset.Substring(4, 4));
             var controlStart = 256 + (dumpEntries * 16 + 255) / 256 * 256;
             var controls = preset.Substring(controlStart, controlLength);
+            Assert.Contains("\tGAI43.5\t", controls);
 
             mDsp.Compressor[6].eThreshold = 0;
             mDsp.Ducker[6].eHoldTime = 100;
@@ -132,6 +137,7 @@ namespace AmpMonitor.Tests
             mAmp.Reply("4  " + controls);
 
             AmplifierLink.WaitFor(() => mDsp.SineGen.Freq == 440);
+            CultureInfo.DefaultThreadCurrentCulture = null;
             Assert.Equal(-12, mDsp.Compressor[6].eThreshold);
             Assert.Equal(250, mDsp.Ducker[6].eHoldTime);
             Assert.True(mDsp.Mixer[6].soloB);
@@ -174,6 +180,9 @@ namespace AmpMonitor.Tests
 
             var mal = c.UncrunchMixerAutoLinker(c.CrunchMixerAutoLinker(new UncrunchedMal { MicThreshold = -30, GateDepth = -20, GateHoldTime = 0.5, NomAttenuationStep = 3, NomResponseTime = 0.2, BackgroundIntGain = 6 }));
             Assert.Equal(new[] { -30.0, -20, 0.5, 3, 0.2, 6 }, new[] { mal.MicThreshold, mal.GateDepth, mal.GateHoldTime, mal.NomAttenuationStep, mal.NomResponseTime, mal.BackgroundIntGain }.Select(v => Math.Round(v, 2)));
+            var nom = c.CrunchMixerAutoLinker(new UncrunchedMal { BackgroundIntGain = 6 });
+            nom.NomGainIndDSP = 1 << 22;
+            Assert.Equal(-6.02, Math.Round(c.UncrunchMixerAutoLinker(nom).MicGain, 2));
 
             var fir = new UncrunchedFir();
             fir.Taps[3] = -0.25;

@@ -1,5 +1,6 @@
 namespace AmpMonitor.Device.DspElements
 {
+    using System.Globalization;
     using Development;
     using Infrastructure;
     using Commands;
@@ -68,16 +69,16 @@ namespace AmpMonitor.Device.DspElements
 
         /// <summary>
         /// The device ID and element number are joined as text: 1 and 3 give "13". With defaults
-        /// the line is "13THR0\tRTO2\tREL100\tATT10\tBYP0\t\b". Numbers use the current culture.
+        /// the line is "13THR0\tRTO2\tREL100\tATT10\tBYP0\t\b". Numbers use the invariant culture.
         /// </summary>
         public int EncodeControls(ref string[] dspControls, int idx)
         {
             var opcode = mDeviceID + "" + elementNumber;
 
-            opcode += "THR" + eThreshold + "\t";
-            opcode += "RTO" + eRatio + "\t";
-            opcode += "REL" + eRelease + "\t";
-            opcode += "ATT" + eAttack + "\t";
+            opcode += "THR" + eThreshold.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "RTO" + eRatio.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "REL" + eRelease.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "ATT" + eAttack.ToString(CultureInfo.InvariantCulture) + "\t";
             opcode += "BYP" + ((eBypass) ? (1) : (0)) + "\t";
 
             dspControls[idx++] = opcode + "\b";

@@ -171,8 +171,8 @@ namespace AmpMonitor.Device.DspElements
             router.Ramp.offset = cruncher.CruncherFindDeviceParameterOffset("25x32 Router", "ramp").ToInt();
             router.Ramp.mode = cruncher.CruncherFindDeviceParameterMode("25x32 Router", "ramp");
 
-            // Each pass looks up the same pk name in three meter blocks and writes the same
-            // MeterInput slot, so only the "Rtr_CN9_16_Meters" lookup stays in the slot.
+            // Each pass looks up the same pk name in three meter blocks, which fill MeterInput
+            // 0-7, 8-15 and 16-23 in turn.
             for (int k = 0; k < 8;k++ )
             {
                 const string fm2 = "pk_{0}";
@@ -181,11 +181,11 @@ namespace AmpMonitor.Device.DspElements
                 router.MeterInput[m].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_A1_15_Meters", txt).ToInt();
                 router.MeterInput[m].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_A1_15_Meters", txt);
 
-                router.MeterInput[m].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN1_8_Meters", txt).ToInt();
-                router.MeterInput[m].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN1_8_Meters", txt);
+                router.MeterInput[m + 8].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN1_8_Meters", txt).ToInt();
+                router.MeterInput[m + 8].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN1_8_Meters", txt);
 
-                router.MeterInput[m].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN9_16_Meters", txt).ToInt();
-                router.MeterInput[m].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN9_16_Meters", txt);
+                router.MeterInput[m + 16].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN9_16_Meters", txt).ToInt();
+                router.MeterInput[m + 16].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN9_16_Meters", txt);
 
                 m++;
 

@@ -1,5 +1,6 @@
 namespace AmpMonitor.Device.DspElements
 {
+    using System.Globalization;
     using Development;
     using Infrastructure;
     using Commands;
@@ -80,17 +81,17 @@ namespace AmpMonitor.Device.DspElements
         /// <summary>
         /// Device ID 0 and the element number are joined as text: element 3 gives "03". With
         /// defaults the line is "03THR0\tDPT0\tREL100\tATT5\tHLT100\tBYP0\t\b". Numbers use the
-        /// current culture, as Preset.Model parses them.
+        /// invariant culture, as Preset.Model parses them.
         /// </summary>
         public int EncodeControls(ref string[] dspControls, int idx)
         {
             var opcode = mDeviceID + "" + elementNumber;
 
-            opcode += "THR" + eThreshold + "\t";
-            opcode += "DPT" + eDepth + "\t";
-            opcode += "REL" + eRelease + "\t";
-            opcode += "ATT" + eAttack + "\t";
-            opcode += "HLT" + eHoldTime + "\t";
+            opcode += "THR" + eThreshold.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "DPT" + eDepth.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "REL" + eRelease.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "ATT" + eAttack.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "HLT" + eHoldTime.ToString(CultureInfo.InvariantCulture) + "\t";
             opcode += "BYP" + ((eBypass) ? (1) : (0)) + "\t";
 
             dspControls[idx++] = opcode + "\b";

@@ -1,6 +1,7 @@
 namespace AmpMonitor.Device.DspElements
 {
     using System;
+    using System.Globalization;
     using Development;
     using Infrastructure;
     using Commands;
@@ -78,7 +79,7 @@ namespace AmpMonitor.Device.DspElements
         /// Device ID 2 and the element number are joined as text, then each tag carries its input
         /// number (1, 2, or 3 for the mix). Sliders are written as positions. With defaults
         /// element 3 gives "23MUT10\tSLO10\tSLR1-100\tMUT20\tSLO20\tSLR2-100\tMUT30\tSLR3-88\t\b".
-        /// Numbers use the current culture, as Preset.Model parses them.
+        /// Numbers use the invariant culture, as Preset.Model parses them.
         /// </summary>
         public int EncodeControls(ref string[] dspControls, int idx)
         {
@@ -86,12 +87,12 @@ namespace AmpMonitor.Device.DspElements
 
             opcode += "MUT1" + ((muteA) ? (1) : (0)) + "\t";
             opcode += "SLO1" + ((soloA) ? (1) : (0)) + "\t";
-            opcode += "SLR1" + posA + "\t";
+            opcode += "SLR1" + posA.ToString(CultureInfo.InvariantCulture) + "\t";
             opcode += "MUT2" + ((muteB) ? (1) : (0)) + "\t";
             opcode += "SLO2" + ((soloB) ? (1) : (0)) + "\t";
-            opcode += "SLR2" + posB + "\t";
+            opcode += "SLR2" + posB.ToString(CultureInfo.InvariantCulture) + "\t";
             opcode += "MUT3" + ((muteMix) ? (1) : (0)) + "\t";
-            opcode += "SLR3" + posMix + "\t";
+            opcode += "SLR3" + posMix.ToString(CultureInfo.InvariantCulture) + "\t";
 
             dspControls[idx++] = opcode + "\b";
             return idx;

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Globalization;
 using System.Linq;
 using AmpMonitor.Device.Commands;
 using AmpMonitor.Development;
@@ -148,11 +149,10 @@ namespace AmpMonitor.Device.DspElements
       int i;
       for (i = 0; i < NUM_PEQS; i++)
       {
-        // Only bandwidth is forced to two decimals; gain and frequency use the current culture's
-        // default formatting.
-        s += "BWT" + i + eBW[i].ToString("0.00") + "\t";
-        s += "GAI" + i + eGain[i] + "\t";
-        s += "FRQ" + i + eFreq[i] + "\t";
+        // Only bandwidth is forced to two decimals; all numbers use the invariant culture.
+        s += "BWT" + i + eBW[i].ToString("0.00", CultureInfo.InvariantCulture) + "\t";
+        s += "GAI" + i + eGain[i].ToString(CultureInfo.InvariantCulture) + "\t";
+        s += "FRQ" + i + eFreq[i].ToString(CultureInfo.InvariantCulture) + "\t";
       }
 
       for (i = 0; i < NUM_HPFS + NUM_LPFS; i++)
@@ -160,8 +160,8 @@ namespace AmpMonitor.Device.DspElements
         // Filter tags continue the band numbering, so the high-pass is tagged 8 and the low-pass
         // 9.
         s += "BYP" + (NUM_PEQS + i) + (eByp[i] ? 1 : 0) + "\t";
-        s += "GAI" + (NUM_PEQS + i) + eGain[NUM_PEQS + i] + "\t";
-        s += "FRQ" + (NUM_PEQS + i) + eFreq[NUM_PEQS + i] + "\t";
+        s += "GAI" + (NUM_PEQS + i) + eGain[NUM_PEQS + i].ToString(CultureInfo.InvariantCulture) + "\t";
+        s += "FRQ" + (NUM_PEQS + i) + eFreq[NUM_PEQS + i].ToString(CultureInfo.InvariantCulture) + "\t";
       }
 
       dspControls[idx] = s + (char) 8;

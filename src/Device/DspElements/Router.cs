@@ -22,7 +22,7 @@ namespace AmpMonitor.Device.DspElements
         public Router()
         {
             this.OutputSelect = new dsp_var[Outputs];
-            this.MeterInput = new meter_var[8];
+            this.MeterInput = new meter_var[24];
 
             SetDefaults();
         }

@@ -1,5 +1,6 @@
 namespace AmpMonitor.Device.DspElements
 {
+    using System.Globalization;
     using Development;
     using Infrastructure;
     using Commands;
@@ -53,14 +54,14 @@ namespace AmpMonitor.Device.DspElements
 
         /// <summary>
         /// Device ID 5 and element 0, so the line starts "50". With defaults the line is
-        /// "50GAI0\tFRQ1000\t\b". Numbers use the current culture, as Preset.Model parses them.
+        /// "50GAI0\tFRQ1000\t\b". Numbers use the invariant culture, as Preset.Model parses them.
         /// </summary>
         public int EncodeControls(ref string[] dspControls, int idx)
         {
             var opcode = mDeviceID + "" + elementNumber;
 
-            opcode += "GAI" + Gain + "\t";
-            opcode += "FRQ" + Freq + "\t";
+            opcode += "GAI" + Gain.ToString(CultureInfo.InvariantCulture) + "\t";
+            opcode += "FRQ" + Freq.ToString(CultureInfo.InvariantCulture) + "\t";
 
             dspControls[idx++] = opcode + "\b";
             return idx;

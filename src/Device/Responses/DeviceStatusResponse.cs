@@ -180,7 +180,7 @@ namespace AmpMonitor.Device.Responses
                     Clip1 = eegg & 1,
                     Clip2 = eegg & 2,
                     SC1 = deegg & 4,
-                    SC2 = eegg & 8,
+                    SC2 = deegg & 8,
                     Mute1 = geegg & 1,
                     Mute2 = geegg & 2,
                     HPF1 = feegg & 1,

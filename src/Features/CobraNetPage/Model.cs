@@ -225,8 +225,7 @@ namespace AmpMonitor.Features.CobraNetPage
 
             SetModeRate(value);
 
-            // Fixed to four transmitters, so a model with fewer than four throws here.
-            foreach (var i in Enumerable.Range(0, 4))
+            foreach (var i in Enumerable.Range(0, totalTransmitters))
             {
                 TransmitterData[i].SetSubFormat(SampleRate.Value, Latency.Value);
             }

@@ -1,5 +1,6 @@
 using AmpMonitor.Device.DspElements;
 using System;
+using System.Globalization;
 using AmpMonitor.Device;
 using AmpMonitor.Events;
 using AmpMonitor.Infrastructure;
@@ -54,7 +55,7 @@ namespace AmpMonitor.Features.Preset
     {
       // Every compressor parameter is parsed as a double first, so the bypass flag arrives
       // numerically and any non-zero value becomes true.
-      double value = Convert.ToDouble(info.Value);
+      double value = Convert.ToDouble(info.Value, CultureInfo.InvariantCulture);
       // Parameter codes are matched case-insensitively; an unknown code leaves the compressor
       // unchanged.
       switch (info.Parameter.ToLowerInvariant())
@@ -79,7 +80,7 @@ namespace AmpMonitor.Features.Preset
 
     private static void DuckerProcessor(DspMessage info)
     {
-      double value = Convert.ToDouble(info.Value);
+      double value = Convert.ToDouble(info.Value, CultureInfo.InvariantCulture);
       // Ducker codes share "thr", "rel", "att" and "byp" with the compressor but add depth and
       // hold time.
       switch (info.Parameter.ToLowerInvariant())
@@ -107,7 +108,7 @@ namespace AmpMonitor.Features.Preset
 
     private static void MixerProcessor(DspMessage info)
     {
-        double value = Convert.ToDouble(info.Value);
+        double value = Convert.ToDouble(info.Value, CultureInfo.InvariantCulture);
         int number = Convert.ToInt32(info.Number);
       // Number picks the target: 1 is input A, 2 is input B, 3 is the mix; solo accepts only 1 or
       // 2, and other numbers are ignored.
@@ -157,7 +158,7 @@ namespace AmpMonitor.Features.Preset
 
     private static void ParametricProcessor(DspMessage info)
     {
-      double value = Convert.ToDouble(info.Value);
+      double value = Convert.ToDouble(info.Value, CultureInfo.InvariantCulture);
       int number = Convert.ToInt32(info.Number);
       switch (info.Parameter.ToLowerInvariant())
       {
@@ -191,7 +192,7 @@ namespace AmpMonitor.Features.Preset
 
     private static void SineProcessor(DspMessage info)
     {
-      double value = Convert.ToDouble(info.Value);
+      double value = Convert.ToDouble(info.Value, CultureInfo.InvariantCulture);
       switch (info.Parameter.ToLowerInvariant())
       {
           case "gai":

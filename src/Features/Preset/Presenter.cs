@@ -217,20 +217,20 @@ namespace AmpMonitor.Features.Preset
     private void WritePresetToFile(string presetData)
     {
         // Save to file
-        var file = new StreamWriter(GetNextFilename());
-
-        // Round up the number of preset pages to send
-        var presetPages = RoundUp(presetData.Length, Preset_PageSize_Bytes);
-        
-        for (var messageIndex = 0; messageIndex < presetPages; messageIndex++)
+        using (var file = new StreamWriter(GetNextFilename()))
         {
-            var dataBuffer = messageIndex * Preset_PageSize_Bytes;
-            var substring = presetData.Substring(dataBuffer, Preset_PageSize_Bytes);
-            file.WriteLine(substring);
-        }
+            // Round up the number of preset pages to send
+            var presetPages = RoundUp(presetData.Length, Preset_PageSize_Bytes);
 
-        file.Close();
-        file.Dispose();
+            for (var messageIndex = 0; messageIndex < presetPages; messageIndex++)
+            {
+                var dataBuffer = messageIndex * Preset_PageSize_Bytes;
+                var substring = presetData.Substring(dataBuffer, Preset_PageSize_Bytes);
+                file.WriteLine(substring);
+            }
+
+            file.Close();
+        }
     }
 
     /// <summary>

@@ -149,8 +149,15 @@ namespace AmpMonitor.Features.SystemPage
         /// </summary>
         public void UpdateMacAddress()
         {
-            // Needs six colon-separated parts or indexing throws.
             string[] split = MacAddress.Value.Split(':');
+
+            // On bad input the device's MAC address is requested again, so the field shows it
+            // rather than the rejected text.
+            if (split.Length != 6)
+            {
+                CommandBus.Execute(new serialTxMacCommand());
+                return;
+            }
 
             // Each pair of parts is swapped and twelve zeros are appended. For example,
             // "01:23:45:67:89:AB" becomes "23016745AB89" followed by "000000000000".
