@@ -228,8 +228,6 @@ namespace AmpMonitor.Features.Preset
                 var substring = presetData.Substring(dataBuffer, Preset_PageSize_Bytes);
                 file.WriteLine(substring);
             }
-
-            file.Close();
         }
     }
 
