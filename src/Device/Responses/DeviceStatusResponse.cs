@@ -54,21 +54,21 @@ namespace AmpMonitor.Device.Responses
 
             var moduleData = new ActiveModules(moduleValue);
 
-            string test = statusResponse.Substring(1, 12);
+            string powerFields = statusResponse.Substring(1, 12);
 
             // Byte order is swapped before the power fields are sliced, so the offsets below index
             // the swapped string.
-            string egg = SwapBytes(test);
+            string swappedPower = SwapBytes(powerFields);
 
-            string fiveVolt = egg.Substring(0, 2);
+            string fiveVolt = swappedPower.Substring(0, 2);
             // For example, a raw byte of 0x64 (100) gives 100 * 0.007 + 4.0 = 4.7 V.
             double fiveVVal = ConvertFrom(fiveVolt)*0.007 + 4.0;
 
-            string fifteenVolt = egg.Substring(2, 2);
+            string fifteenVolt = swappedPower.Substring(2, 2);
             // For example, a raw byte of 0x64 (100) gives 100 * 0.021 + 12.0 = 14.1 V.
             double fifteenVVal = ConvertFrom(fifteenVolt)*0.021 + 12.0;
 
-            string modelOption = egg.Substring(6, 2);
+            string modelOption = swappedPower.Substring(6, 2);
             int option = ConvertFrom(modelOption);
 
             VccTable selectedElement = null;
@@ -109,12 +109,12 @@ namespace AmpMonitor.Device.Responses
             {
                 // For example, option 1 with a raw byte of 0x64 (100) gives 100 * 0.0405 + 23 =
                 // 27.05.
-                vccVal = ConvertFrom(egg.Substring(4, 2))*selectedElement.MultFactor + selectedElement.Offset;
+                vccVal = ConvertFrom(swappedPower.Substring(4, 2))*selectedElement.MultFactor + selectedElement.Offset;
             }
 
-            string iegg = egg.Substring(10, 2);
+            string ampTempByte = swappedPower.Substring(10, 2);
             // The raw byte is taken as the temperature plus 10.
-            var ampTemp = (int) (ConvertFrom(iegg) - 10);
+            var ampTemp = ConvertFrom(ampTempByte) - 10;
 
             var powerEvent = new PowerSupplyMessage
             {
@@ -128,18 +128,18 @@ namespace AmpMonitor.Device.Responses
 
             // Fault flags are two single hex digits taken from the unswapped string, each tested
             // bit by bit.
-            int aegg = ConvertFrom(statusResponse.Substring(13, 1));
-            int begg = ConvertFrom(statusResponse.Substring(14, 1));
+            int faultFlags = ConvertFrom(statusResponse.Substring(13, 1));
+            int standbyFlags = ConvertFrom(statusResponse.Substring(14, 1));
 
             // Each flag holds its masked bit value (0, 1, 2, 4 or 8), not 0 or 1, so nonzero means
             // set.
             var fault = new FaultStatusMessage
             {
-                OvrVol = aegg & 2,
-                OvrCur = aegg & 1,
-                LocalRemote = aegg & 4,
-                Rs485Comm = aegg & 8,
-                StandBy = begg & 1
+                OvrVol = faultFlags & 2,
+                OvrCur = faultFlags & 1,
+                LocalRemote = faultFlags & 4,
+                Rs485Comm = faultFlags & 8,
+                StandBy = standbyFlags & 1
             };
 
             DeviceMessageBus.Send(fault);
@@ -150,42 +150,42 @@ namespace AmpMonitor.Device.Responses
             // status digits.
             for (int i = 0; i < total; i++)
             {
-                string segeg = statusResponse.Substring(15 + i*6, 2);
+                string moduleTempField = statusResponse.Substring(15 + i*6, 2);
 
                 // The loop index is cast directly to Module, so modules are assumed to be reported
                 // in enum order.
                 var module = (Module) i;
 
-                var mtp = new ModuleTemperatureMessage
+                var temperature = new ModuleTemperatureMessage
                 {
                     Module = module,
-                    Temperature = (ConvertFrom(SwapBytes(segeg)) - 10)
+                    Temperature = (ConvertFrom(SwapBytes(moduleTempField)) - 10)
                 };
 
-                DeviceMessageBus.Send(mtp);
+                DeviceMessageBus.Send(temperature);
 
                 // The status digits follow the module's 2 temperature characters.
                 int modulePosition = 17 + i*6;
 
-                int deegg = ConvertFrom(statusResponse.Substring(modulePosition, 1));
-                int eegg = ConvertFrom(statusResponse.Substring(modulePosition + 1, 1));
-                int feegg = ConvertFrom(statusResponse.Substring(modulePosition + 2, 1));
-                int geegg = ConvertFrom(statusResponse.Substring(modulePosition + 3, 1));
+                int dcShortFlags = ConvertFrom(statusResponse.Substring(modulePosition, 1));
+                int clipFlags = ConvertFrom(statusResponse.Substring(modulePosition + 1, 1));
+                int highPassBridgeFlags = ConvertFrom(statusResponse.Substring(modulePosition + 2, 1));
+                int muteFlags = ConvertFrom(statusResponse.Substring(modulePosition + 3, 1));
 
                 var status = new ModuleStatusMessage
                 {
                     MessageModule = module,
-                    DC1 = deegg & 1,
-                    DC2 = deegg & 2,
-                    Clip1 = eegg & 1,
-                    Clip2 = eegg & 2,
-                    SC1 = deegg & 4,
-                    SC2 = deegg & 8,
-                    Mute1 = geegg & 1,
-                    Mute2 = geegg & 2,
-                    HPF1 = feegg & 1,
-                    HPF2 = feegg & 2,
-                    Bridged = feegg & 4
+                    DC1 = dcShortFlags & 1,
+                    DC2 = dcShortFlags & 2,
+                    Clip1 = clipFlags & 1,
+                    Clip2 = clipFlags & 2,
+                    SC1 = dcShortFlags & 4,
+                    SC2 = dcShortFlags & 8,
+                    Mute1 = muteFlags & 1,
+                    Mute2 = muteFlags & 2,
+                    HPF1 = highPassBridgeFlags & 1,
+                    HPF2 = highPassBridgeFlags & 2,
+                    Bridged = highPassBridgeFlags & 4
                 };
 
                 DeviceMessageBus.Send(status);
