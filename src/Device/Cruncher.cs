@@ -574,8 +574,7 @@ namespace AmpMonitor.Device {
 
 			// Hold time in seconds is converted into a block count here without fixed-point
 			// conversion. For example, 0.5 s gives 1500.
-			response.GateHoldTimeDSP = request.GateHoldTime * 3000;
-			response.GateHoldTimeDSP = response.GateHoldTimeDSP;
+			response.GateHoldTimeDSP = request.GateHoldTime * BlockRate;
 
 			response.MaxOpenDSP = request.MaxOpen;
 			response.LastMicOnDSP = request.LastMicOn;
@@ -584,7 +583,7 @@ namespace AmpMonitor.Device {
 			double step = request.NomAttenuationStep / ( 20 * Math.Log10 ( 2 ) );
 			response.GainStepDSP = CruncherEx.ToCobraNet ( step, 31 );
 
-			response.MicResponseTimeDSP = 1 - Math.Exp ( -( 1 / ( request.NomResponseTime * 3000 ) ) );
+			response.MicResponseTimeDSP = 1 - Math.Exp ( -( 1 / ( request.NomResponseTime * BlockRate ) ) );
 			response.MicResponseTimeDSP = CruncherEx.ToCobraNet ( response.MicResponseTimeDSP, 31 );
 
 			// Ramp coefficient for 225 blocks, which is 75 ms at 3000 blocks per second.
@@ -633,7 +632,7 @@ namespace AmpMonitor.Device {
 				response.PriorityArray [ index ] = request.PriorityArrayDSP [index];
 			}
 
-			response.GateHoldTime = request.GateHoldTimeDSP / 3000;
+			response.GateHoldTime = request.GateHoldTimeDSP / BlockRate;
 			response.MaxOpen = request.MaxOpenDSP;
 			response.LastMicOn = request.LastMicOnDSP;
 
@@ -713,8 +712,6 @@ namespace AmpMonitor.Device {
 
 		public UncrunchedRMS UncrunchRMS( CrunchedRMS request ) {
 			UncrunchedRMS response = new UncrunchedRMS ();
-			double log2 = Math.Log10 ( 2 );
-			double hrdb = 20 + 10 * log2 + 20 * Math.Log10 ( 16 );
 			double tempResetTime = request.CoeffRMS / ( 1 - request.CoeffRMS + 1 );
 			response.RMSResponseTime = 1 / ( Math.Atan ( tempResetTime ) * BlockRate * 2 );
 			response.PeakHoldTime = request.HoldCount / BlockRate;
@@ -723,24 +720,24 @@ namespace AmpMonitor.Device {
 			foreach( double ms in request.MS ) {
 				// A meter reading of -100 is a floor marker. It maps to a power of 1e-12 instead
 				// of the formula.
-				double newValue = ( ms == ( -100 ) ) ? 0.000000000001 : Math.Pow ( 10.0, ( ms - hrdb ) / 10.0 );
+				double newValue = ( ms == ( -100 ) ) ? 0.000000000001 : Math.Pow ( 10.0, ( ms - HeadRoom ) / 10.0 );
 				response.RMS.Add ( newValue );
 			}
 
 			foreach( double ms in request.MSHold ) {
-				double newValue = ( ms == ( -100 ) ) ? 0.000000000001 : Math.Pow ( 10.0, ( ms - hrdb ) / 10.0 );
+				double newValue = ( ms == ( -100 ) ) ? 0.000000000001 : Math.Pow ( 10.0, ( ms - HeadRoom ) / 10.0 );
 				response.RMSHold.Add ( newValue );
 			}
 
 			foreach( double pk in request.PK ) {
 				// The peak floor is 1e-6 because peaks are amplitudes (/20) while the RMS values
 				// are powers (/10).
-				double newValue = ( pk == ( -100 ) ) ? 0.000001 : Math.Pow ( 10.0, ( pk - hrdb ) / 20.0 );
+				double newValue = ( pk == ( -100 ) ) ? 0.000001 : Math.Pow ( 10.0, ( pk - HeadRoom ) / 20.0 );
 				response.Peak.Add ( newValue );
 			}
 
 			foreach( double pk in request.PKHold ) {
-				double newValue = ( pk == ( -100 ) ) ? 0.000001 : Math.Pow ( 10.0, ( pk - hrdb ) / 20.0 );
+				double newValue = ( pk == ( -100 ) ) ? 0.000001 : Math.Pow ( 10.0, ( pk - HeadRoom ) / 20.0 );
 				response.PeakHold.Add ( newValue );
 			}
 
@@ -767,7 +764,7 @@ namespace AmpMonitor.Device {
 			response.ResponseTimeDSP = ( 20 / request.ResponseTime ) / BlockRate;
 			response.ResponseTimeDSP = CruncherEx.ToCobraNet ( response.ResponseTimeDSP, 23 );
 			response.BypassDSP = CruncherEx.ToCobraNet ( request.Bypass, 0 );
-			response.RampDSP = ( 1 - Math.Exp ( -1 / ( 0.075 * BlockRate ) ) );
+			response.RampDSP = ( 1 - Math.Exp ( -1 / ( RampTime * BlockRate ) ) );
 			response.RampDSP = CruncherEx.ToCobraNet ( response.RampDSP, 31 );
 
 			return ( response );
@@ -834,7 +831,7 @@ namespace AmpMonitor.Device {
 				{ 2.0,1.0,1.0,0 },
 				{ 1.847759065,0.7653668647,1.847759065,0.7653668647 }
 			};
-			double[,] TheData = new double[4, channels];
+			double[,] coefficients = new double[4, channels];
 
 			const int TwoPole = 0;
 			const int Butterworth = 1;
@@ -879,7 +876,7 @@ namespace AmpMonitor.Device {
 			double gain = Math.Pow( 10.0, settings.Gain / 20.0 );
 
 			// Only column 0 of the gain row is set; the other columns stay 0.
-			TheData[3, 0] = gain;
+			coefficients[3, 0] = gain;
 
 			for( int index = 0; index < channels; index++ ) {
 				double a1;
@@ -970,11 +967,11 @@ namespace AmpMonitor.Device {
 					// Second order reduces currentOrder by two 
 					currentOrder -= 2;
 				}
-				TheData[0, index] = a1;
-				TheData[1, index] = a2;
-				TheData[2, index] = b0;
+				coefficients[0, index] = a1;
+				coefficients[1, index] = a2;
+				coefficients[2, index] = b0;
 			}
-			return ( TheData );
+			return ( coefficients );
 		}
 		#endregion
 	}
