@@ -21,7 +21,7 @@ namespace AmpMonitor.Device
         private ConcurrentQueue<byte> mDataStack = new ConcurrentQueue<byte>();
 
         // Socket to handle Talking to the AP4100
-        private CClientSocket mFs;
+        private CClientSocket mClientSocket;
 
         // Used to sync the Socket
         private object mSocketLock = new object();
@@ -39,24 +39,24 @@ namespace AmpMonitor.Device
             // The byte queue is replaced on every connect, so any partial line from an earlier
             // connection is dropped.
             this.mDataStack = new ConcurrentQueue<byte>();
-            if (this.mFs != null)
+            if (this.mClientSocket != null)
             {
                 // Handlers are removed from the old socket before it disconnects, so it cannot
                 // push late reads into the new queue.
                 this.UnWireEvents();
-                this.mFs.Disconnect();
-                this.mFs = null;
+                this.mClientSocket.Disconnect();
+                this.mClientSocket = null;
             }
-            this.mFs = new CClientSocket(host, port);
+            this.mClientSocket = new CClientSocket(host, port);
             this.WireEvents();
-            this.mFs.Connect();
+            this.mClientSocket.Connect();
         }
 
         public Boolean IsConnected
         {
             get
             {
-                return this.mFs != null && this.mFs.Connected;
+                return this.mClientSocket != null && this.mClientSocket.Connected;
             }
         }
 
@@ -66,9 +66,9 @@ namespace AmpMonitor.Device
         /// </summary>
         public void DisconnectFromDevice()
         {
-            if (this.mFs == null) return;
+            if (this.mClientSocket == null) return;
             this.SendCommand(new DisconnectCommand());
-            this.mFs.Disconnect();
+            this.mClientSocket.Disconnect();
             this.UnWireEvents();
         }
 
@@ -86,9 +86,9 @@ namespace AmpMonitor.Device
 
             // Retries every 5 ms until the send succeeds or the connection drops, so this call
             // blocks the caller while the device is not accepting data.
-            while (!this.mFs.SendBytes(commandToSend.CommandData.ToArray())
-                   && this.mFs != null
-                   && this.mFs.Connected)
+            while (!this.mClientSocket.SendBytes(commandToSend.CommandData.ToArray())
+                   && this.mClientSocket != null
+                   && this.mClientSocket.Connected)
             {
                 Thread.Sleep(5);
             }
@@ -101,20 +101,20 @@ namespace AmpMonitor.Device
 
         private void WireEvents()
         {
-            this.mFs.OnConnect += OnConnected;
-            this.mFs.OnDisconnect += OnDisconnected;
-            this.mFs.OnError += OnError;
-            this.mFs.OnRead += this.OnRead;
-            this.mFs.OnWrite += OnWrite;
+            this.mClientSocket.OnConnect += OnConnected;
+            this.mClientSocket.OnDisconnect += OnDisconnected;
+            this.mClientSocket.OnError += OnError;
+            this.mClientSocket.OnRead += this.OnRead;
+            this.mClientSocket.OnWrite += OnWrite;
         }
 
         private void UnWireEvents()
         {
-            this.mFs.OnConnect -= OnConnected;
-            this.mFs.OnDisconnect -= OnDisconnected;
-            this.mFs.OnError -= OnError;
-            this.mFs.OnRead -= this.OnRead;
-            this.mFs.OnWrite -= OnWrite;
+            this.mClientSocket.OnConnect -= OnConnected;
+            this.mClientSocket.OnDisconnect -= OnDisconnected;
+            this.mClientSocket.OnError -= OnError;
+            this.mClientSocket.OnRead -= this.OnRead;
+            this.mClientSocket.OnWrite -= OnWrite;
         }
 
         private static void OnConnected(Socket soc)
@@ -133,7 +133,7 @@ namespace AmpMonitor.Device
         {
             // Received text is turned back into UTF-8 bytes so that a line split across two reads
             // can be joined in the queue.
-            this.SocketRead(Encoding.UTF8.GetBytes(this.mFs.ReceivedText));
+            this.SocketRead(Encoding.UTF8.GetBytes(this.mClientSocket.ReceivedText));
         }
 
         private static void OnWrite(Socket soc)
@@ -186,24 +186,24 @@ namespace AmpMonitor.Device
         /// </param>
         private static void ParseDecodedData(string decodedData)
         {
-            var type = decodedData.IndexOf('\n');
+            var lineEnd = decodedData.IndexOf('\n');
 
             // Because the text always ends with a newline, this loop runs once. A reply that
             // begins with a newline has an index of 0, so it is skipped and never processed.
-            while (0 < type)
+            while (0 < lineEnd)
             {
-                var result = decodedData.Substring(0, type);
-                decodedData = decodedData.Remove(0, type + 1);
+                var result = decodedData.Substring(0, lineEnd);
+                decodedData = decodedData.Remove(0, lineEnd + 1);
 
                 ProcessCommand(new ResponseData(result));
 
                 if (decodedData != string.Empty)
                 {
-                    type = decodedData.IndexOf('\n');
+                    lineEnd = decodedData.IndexOf('\n');
                 }
                 else
                 {
-                    type = -1;
+                    lineEnd = -1;
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace AmpMonitor.Device
         {
             try
             {
-                while (!this.mFs.SendBytes(dataToWrite.ToArray()) && this.mFs != null && this.mFs.Connected)
+                while (!this.mClientSocket.SendBytes(dataToWrite.ToArray()) && this.mClientSocket != null && this.mClientSocket.Connected)
                 {
                     Thread.Sleep(5);
                 }

@@ -16,14 +16,14 @@ namespace AmpMonitor.Device.Responses
         {
             string text;
             // The 3-character header is dropped before records are parsed.
-            string retVal = response.RawData.Substring(3);
+            string records = response.RawData.Substring(3);
 
             // Replies with under 5 characters after the header are ignored.
-            if (retVal.Length < 5) return;
+            if (records.Length < 5) return;
 
-            while (retVal != null)
+            while (records != null)
             {
-                int index = retVal.IndexOf('\b');
+                int index = records.IndexOf('\b');
                 int type = 0;
                 int channel = 0;
 
@@ -31,16 +31,16 @@ namespace AmpMonitor.Device.Responses
                 // record is dropped.
                 if (index > 1)
                 {
-                    channel = Convert.ToInt32(retVal.Substring(1, 1));
-                    type = Convert.ToInt32(retVal.Substring(0, 1));
-                    text = retVal.Substring(0, index);
+                    channel = Convert.ToInt32(records.Substring(1, 1));
+                    type = Convert.ToInt32(records.Substring(0, 1));
+                    text = records.Substring(0, index);
                     // Drops the type and channel digits, leaving the tab-separated fields.
                     text = text.Remove(0, 2);
-                    retVal = retVal.Remove(0, index + 1);
+                    records = records.Remove(0, index + 1);
                 }
                 else
                 {
-                    retVal = null;
+                    records = null;
                     return;
                 }
 
@@ -112,10 +112,10 @@ namespace AmpMonitor.Device.Responses
 
             while ((index = routerData.IndexOf('\t')) > 0)
             {
-                string mixerSingleValue = routerData.Substring(0, index);
-                string parameter = mixerSingleValue.Substring(0, 3);
-                string num = mixerSingleValue.Substring(3, 2);
-                string val = mixerSingleValue.Substring(5, index - 5);
+                string routerSingleValue = routerData.Substring(0, index);
+                string parameter = routerSingleValue.Substring(0, 3);
+                string num = routerSingleValue.Substring(3, 2);
+                string val = routerSingleValue.Substring(5, index - 5);
 
                 var dspMsg = new DspMessage(DspType.Router)
                 {
@@ -139,10 +139,10 @@ namespace AmpMonitor.Device.Responses
 
             while ((index = eqData.IndexOf('\t')) > 0)
             {
-                string mixerSingleValue = eqData.Substring(0, index);
-                string parameter = mixerSingleValue.Substring(0, 3);
-                string num = mixerSingleValue.Substring(3, 1);
-                string val = mixerSingleValue.Substring(4, index - 4);
+                string eqSingleValue = eqData.Substring(0, index);
+                string parameter = eqSingleValue.Substring(0, 3);
+                string num = eqSingleValue.Substring(3, 1);
+                string val = eqSingleValue.Substring(4, index - 4);
 
                 var dspMsg = new DspMessage(DspType.Parametric)
                 {
@@ -167,9 +167,9 @@ namespace AmpMonitor.Device.Responses
 
             while ((index = compressorData.IndexOf('\t')) > 0)
             {
-                string mixerSingleValue = compressorData.Substring(0, index);
-                string parameter = mixerSingleValue.Substring(0, 3);
-                string val = mixerSingleValue.Substring(3, index - 3);
+                string compressorSingleValue = compressorData.Substring(0, index);
+                string parameter = compressorSingleValue.Substring(0, 3);
+                string val = compressorSingleValue.Substring(3, index - 3);
 
                 var dspMsg = new DspMessage(DspType.Compressor)
                 {
@@ -193,9 +193,9 @@ namespace AmpMonitor.Device.Responses
 
             while ((index = duckerData.IndexOf('\t')) > 0)
             {
-                string mixerSingleValue = duckerData.Substring(0, index);
-                string parameter = mixerSingleValue.Substring(0, 3);
-                string val = mixerSingleValue.Substring(3, index - 3);
+                string duckerSingleValue = duckerData.Substring(0, index);
+                string parameter = duckerSingleValue.Substring(0, 3);
+                string val = duckerSingleValue.Substring(3, index - 3);
 
                 var dspMsg = new DspMessage(DspType.Ducker)
                 {

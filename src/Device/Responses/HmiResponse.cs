@@ -20,7 +20,7 @@ namespace AmpMonitor.Device.Responses
     private const int EchoLength = 24;
 
     // Control ID, and message length is at this position
-    private const int MessageLength = 46;
+    private const int MessageLengthPosition = 46;
 
     // message length in HMI is three characters
     private const int MessageSize = 3;
@@ -49,7 +49,7 @@ namespace AmpMonitor.Device.Responses
     {
       CommandEcho = response.RawData.Substring(EchoPosition, EchoLength).TrimEnd();
 
-      Length = Convert.ToInt32(response.RawData.Substring(MessageLength, MessageSize).TrimEnd());
+      Length = Convert.ToInt32(response.RawData.Substring(MessageLengthPosition, MessageSize).TrimEnd());
       // Replies with a length over 200 are left unparsed and nothing is published.
       if (Length > 200)
         return;
