@@ -133,10 +133,10 @@ namespace AmpMonitor.Device.DspElements
             var cruncher=Cruncher.GetInstance();
             for (int i = 0; i < Compressor.Length; i++)
             {
-                var bounded=string.Format("pk_{0}", ( i + 1));
-                var offset=cruncher.CruncherFindDeviceParameterOffset("Compressor/Meters",bounded).ToInt();
+                var meterName=string.Format("pk_{0}", ( i + 1));
+                var offset=cruncher.CruncherFindDeviceParameterOffset("Compressor/Meters",meterName).ToInt();
                 Compressor[i].output_meter.offset = offset;
-                Compressor[i].output_meter.mode = cruncher.CruncherFindDeviceParameterMode("Compressor/Meters", bounded);
+                Compressor[i].output_meter.mode = cruncher.CruncherFindDeviceParameterMode("Compressor/Meters", meterName);
                 mReadonlyMap.TryAdd(offset,"output_meter_"+(i+1));
             }
         }
@@ -156,8 +156,6 @@ namespace AmpMonitor.Device.DspElements
             var cruncher = Cruncher.GetInstance();
             var router = new Router();
 
-            int m = 0;
-
             const string fmt = "output_select_{0}";
             // Output selects are numbered from 1 in the parameter table and stored from index 0.
             for (int i = 1; i <= 32; i++)
@@ -175,19 +173,17 @@ namespace AmpMonitor.Device.DspElements
             // 0-7, 8-15 and 16-23 in turn.
             for (int k = 0; k < 8;k++ )
             {
-                const string fm2 = "pk_{0}";
-                var txt = string.Format(fm2, k+1);
+                const string meterFormat = "pk_{0}";
+                var meterName = string.Format(meterFormat, k+1);
 
-                router.MeterInput[m].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_A1_15_Meters", txt).ToInt();
-                router.MeterInput[m].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_A1_15_Meters", txt);
+                router.MeterInput[k].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_A1_15_Meters", meterName).ToInt();
+                router.MeterInput[k].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_A1_15_Meters", meterName);
 
-                router.MeterInput[m + 8].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN1_8_Meters", txt).ToInt();
-                router.MeterInput[m + 8].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN1_8_Meters", txt);
+                router.MeterInput[k + 8].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN1_8_Meters", meterName).ToInt();
+                router.MeterInput[k + 8].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN1_8_Meters", meterName);
 
-                router.MeterInput[m + 16].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN9_16_Meters", txt).ToInt();
-                router.MeterInput[m + 16].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN9_16_Meters", txt);
-
-                m++;
+                router.MeterInput[k + 16].offset = cruncher.CruncherFindDeviceParameterOffset("Rtr_CN9_16_Meters", meterName).ToInt();
+                router.MeterInput[k + 16].mode = cruncher.CruncherFindDeviceParameterMode("Rtr_CN9_16_Meters", meterName);
 
             }
             return router;
@@ -210,16 +206,16 @@ namespace AmpMonitor.Device.DspElements
             var cruncher = Cruncher.GetInstance();
             var mixer = new Mixer(index);
             const string fmt = "Ducking/Mixer {0}";
-            var nn = string.Format( fmt, index+1 );
+            var name = string.Format( fmt, index+1 );
 
-            mixer.hold_count.offset = cruncher.CruncherFindDeviceParameterOffset(nn,"hold_count").ToInt();
-            mixer.hold_count.mode = cruncher.CruncherFindDeviceParameterMode(nn, "hold_count");
-            mixer.input_1_output_1_send.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "input_1_output_1_send").ToInt();
-            mixer.input_1_output_1_send.mode = cruncher.CruncherFindDeviceParameterMode(nn, "input_1_output_1_send");
-            mixer.input_2_output_1_send.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "input_2_output_1_send").ToInt();
-            mixer.input_2_output_1_send.mode = cruncher.CruncherFindDeviceParameterMode(nn, "input_2_output_1_send");
-            mixer.ramp.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "ramp").ToInt();
-            mixer.ramp.mode = cruncher.CruncherFindDeviceParameterMode(nn, "ramp");
+            mixer.hold_count.offset = cruncher.CruncherFindDeviceParameterOffset(name,"hold_count").ToInt();
+            mixer.hold_count.mode = cruncher.CruncherFindDeviceParameterMode(name, "hold_count");
+            mixer.input_1_output_1_send.offset = cruncher.CruncherFindDeviceParameterOffset(name, "input_1_output_1_send").ToInt();
+            mixer.input_1_output_1_send.mode = cruncher.CruncherFindDeviceParameterMode(name, "input_1_output_1_send");
+            mixer.input_2_output_1_send.offset = cruncher.CruncherFindDeviceParameterOffset(name, "input_2_output_1_send").ToInt();
+            mixer.input_2_output_1_send.mode = cruncher.CruncherFindDeviceParameterMode(name, "input_2_output_1_send");
+            mixer.ramp.offset = cruncher.CruncherFindDeviceParameterOffset(name, "ramp").ToInt();
+            mixer.ramp.mode = cruncher.CruncherFindDeviceParameterMode(name, "ramp");
 
             return mixer;
         }
@@ -229,22 +225,22 @@ namespace AmpMonitor.Device.DspElements
             var cruncher = Cruncher.GetInstance();
             var compressor = new Compressor(index);
             const string fmt = "Compressor/Compressor {0}/Compressor";
-            var nn = string.Format(fmt, index+1 );
+            var name = string.Format(fmt, index+1 );
 
-            compressor.dsp_ratio.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "dsp_ratio").ToInt();
-            compressor.dsp_ratio.mode = cruncher.CruncherFindDeviceParameterMode(nn, "dsp_ratio");
-            compressor.threshold.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "threshold").ToInt();
-            compressor.threshold.mode = cruncher.CruncherFindDeviceParameterMode(nn, "threshold");
-            compressor.dsp_release.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "dsp_release").ToInt();
-            compressor.dsp_release.mode = cruncher.CruncherFindDeviceParameterMode(nn, "dsp_release");
-            compressor.dsp_bypass.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "dsp_bypass").ToInt();
-            compressor.dsp_bypass.mode = cruncher.CruncherFindDeviceParameterMode(nn, "dsp_bypass");
-            compressor.dsp_attack.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "dsp_attack").ToInt();
-            compressor.dsp_attack.mode = cruncher.CruncherFindDeviceParameterMode(nn, "dsp_attack");
-            compressor.region.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "region").ToInt();
-            compressor.region.mode = cruncher.CruncherFindDeviceParameterMode(nn, "region");
-            compressor.soft_knee.offset = cruncher.CruncherFindDeviceParameterOffset(nn, "soft_knee").ToInt();
-            compressor.soft_knee.mode = cruncher.CruncherFindDeviceParameterMode(nn, "soft_knee");
+            compressor.dsp_ratio.offset = cruncher.CruncherFindDeviceParameterOffset(name, "dsp_ratio").ToInt();
+            compressor.dsp_ratio.mode = cruncher.CruncherFindDeviceParameterMode(name, "dsp_ratio");
+            compressor.threshold.offset = cruncher.CruncherFindDeviceParameterOffset(name, "threshold").ToInt();
+            compressor.threshold.mode = cruncher.CruncherFindDeviceParameterMode(name, "threshold");
+            compressor.dsp_release.offset = cruncher.CruncherFindDeviceParameterOffset(name, "dsp_release").ToInt();
+            compressor.dsp_release.mode = cruncher.CruncherFindDeviceParameterMode(name, "dsp_release");
+            compressor.dsp_bypass.offset = cruncher.CruncherFindDeviceParameterOffset(name, "dsp_bypass").ToInt();
+            compressor.dsp_bypass.mode = cruncher.CruncherFindDeviceParameterMode(name, "dsp_bypass");
+            compressor.dsp_attack.offset = cruncher.CruncherFindDeviceParameterOffset(name, "dsp_attack").ToInt();
+            compressor.dsp_attack.mode = cruncher.CruncherFindDeviceParameterMode(name, "dsp_attack");
+            compressor.region.offset = cruncher.CruncherFindDeviceParameterOffset(name, "region").ToInt();
+            compressor.region.mode = cruncher.CruncherFindDeviceParameterMode(name, "region");
+            compressor.soft_knee.offset = cruncher.CruncherFindDeviceParameterOffset(name, "soft_knee").ToInt();
+            compressor.soft_knee.mode = cruncher.CruncherFindDeviceParameterMode(name, "soft_knee");
 
             return compressor;
         }
@@ -318,59 +314,59 @@ namespace AmpMonitor.Device.DspElements
             // Eight EQ bands per channel; the block name holds channel then band, so channel 0
             // band 2 is "EQ/Parametric 1 3".
             for (int e = 0; e< numEq; e++) {
-                var nm = string.Format("EQ/Parametric {0} {1}", (index+1), (e+1));
+                var bandName = string.Format("EQ/Parametric {0} {1}", (index+1), (e+1));
 
-                peq.eq[e].a.offset = cruncher.CruncherFindDeviceParameterOffset(nm, "a").ToInt();
-                peq.eq[e].a.mode = cruncher.CruncherFindDeviceParameterMode(nm, "a");
-                peq.eq[e].b.offset = cruncher.CruncherFindDeviceParameterOffset(nm, "b").ToInt();
-                peq.eq[e].b.mode = cruncher.CruncherFindDeviceParameterMode(nm, "b");
-                peq.eq[e].hold_count.offset = cruncher.CruncherFindDeviceParameterOffset(nm, "hold_count").ToInt();
-                peq.eq[e].hold_count.mode = cruncher.CruncherFindDeviceParameterMode(nm, "hold_count");
-                peq.eq[e].clip.offset = cruncher.CruncherFindDeviceParameterOffset(nm, "clip").ToInt();
-                peq.eq[e].clip.mode = cruncher.CruncherFindDeviceParameterMode(nm, "clip");
-                peq.eq[e].minus_one.offset = cruncher.CruncherFindDeviceParameterOffset(nm,"minus_one").ToInt();
-                peq.eq[e].minus_one.mode = cruncher.CruncherFindDeviceParameterMode(nm, "minus_one");
-                peq.eq[e].g.offset = cruncher.CruncherFindDeviceParameterOffset(nm,"g").ToInt();
-                peq.eq[e].g.mode = cruncher.CruncherFindDeviceParameterMode(nm, "g");
-                    peq.eq[e].ramp.offset = cruncher.CruncherFindDeviceParameterOffset(nm,"ramp").ToInt();
-                peq.eq[e].ramp.mode = cruncher.CruncherFindDeviceParameterMode(nm, "ramp");
+                peq.eq[e].a.offset = cruncher.CruncherFindDeviceParameterOffset(bandName, "a").ToInt();
+                peq.eq[e].a.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "a");
+                peq.eq[e].b.offset = cruncher.CruncherFindDeviceParameterOffset(bandName, "b").ToInt();
+                peq.eq[e].b.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "b");
+                peq.eq[e].hold_count.offset = cruncher.CruncherFindDeviceParameterOffset(bandName, "hold_count").ToInt();
+                peq.eq[e].hold_count.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "hold_count");
+                peq.eq[e].clip.offset = cruncher.CruncherFindDeviceParameterOffset(bandName, "clip").ToInt();
+                peq.eq[e].clip.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "clip");
+                peq.eq[e].minus_one.offset = cruncher.CruncherFindDeviceParameterOffset(bandName,"minus_one").ToInt();
+                peq.eq[e].minus_one.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "minus_one");
+                peq.eq[e].g.offset = cruncher.CruncherFindDeviceParameterOffset(bandName,"g").ToInt();
+                peq.eq[e].g.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "g");
+                    peq.eq[e].ramp.offset = cruncher.CruncherFindDeviceParameterOffset(bandName,"ramp").ToInt();
+                peq.eq[e].ramp.mode = cruncher.CruncherFindDeviceParameterMode(bandName, "ramp");
             }
 
-            var n2 = string.Format("EQ/HP {0}", (index+1));
-            peq.highPass.a_1.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "a_1").ToInt();
-            peq.highPass.a_1.mode = cruncher.CruncherFindDeviceParameterMode(n2, "a_1");
-            peq.highPass.a_2.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "a_2").ToInt();
-            peq.highPass.a_2.mode = cruncher.CruncherFindDeviceParameterMode(n2, "a_2");
-            peq.highPass.b_1.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "b_1").ToInt();
-            peq.highPass.b_1.mode = cruncher.CruncherFindDeviceParameterMode(n2, "b_1");
-            peq.highPass.b_2.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "b_2").ToInt();
-            peq.highPass.b_2.mode = cruncher.CruncherFindDeviceParameterMode(n2, "b_2");
-            peq.highPass.c_1.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "c_1").ToInt();
-            peq.highPass.c_1.mode = cruncher.CruncherFindDeviceParameterMode(n2, "c_1");
-            peq.highPass.c_2.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "c_2").ToInt();
-            peq.highPass.c_2.mode = cruncher.CruncherFindDeviceParameterMode(n2, "c_2");
-            peq.highPass.k.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "k").ToInt();
-            peq.highPass.k.mode = cruncher.CruncherFindDeviceParameterMode(n2, "k");
-            peq.highPass.clip.offset = cruncher.CruncherFindDeviceParameterOffset(n2, "clip").ToInt();
-            peq.highPass.clip.mode = cruncher.CruncherFindDeviceParameterMode(n2, "clip");
+            var highPassName = string.Format("EQ/HP {0}", (index+1));
+            peq.highPass.a_1.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "a_1").ToInt();
+            peq.highPass.a_1.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "a_1");
+            peq.highPass.a_2.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "a_2").ToInt();
+            peq.highPass.a_2.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "a_2");
+            peq.highPass.b_1.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "b_1").ToInt();
+            peq.highPass.b_1.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "b_1");
+            peq.highPass.b_2.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "b_2").ToInt();
+            peq.highPass.b_2.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "b_2");
+            peq.highPass.c_1.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "c_1").ToInt();
+            peq.highPass.c_1.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "c_1");
+            peq.highPass.c_2.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "c_2").ToInt();
+            peq.highPass.c_2.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "c_2");
+            peq.highPass.k.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "k").ToInt();
+            peq.highPass.k.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "k");
+            peq.highPass.clip.offset = cruncher.CruncherFindDeviceParameterOffset(highPassName, "clip").ToInt();
+            peq.highPass.clip.mode = cruncher.CruncherFindDeviceParameterMode(highPassName, "clip");
 
-            var n3 = string.Format("EQ/LP {0}", ( index+1));
-            peq.lowPass.a_1.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "a_1").ToInt();
-            peq.lowPass.a_1.mode = cruncher.CruncherFindDeviceParameterMode(n3, "a_1");
-            peq.lowPass.a_2.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "a_2").ToInt();
-            peq.lowPass.a_2.mode = cruncher.CruncherFindDeviceParameterMode(n3, "a_2");
-            peq.lowPass.b_1.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "b_1").ToInt();
-            peq.lowPass.b_1.mode = cruncher.CruncherFindDeviceParameterMode(n3, "b_1");
-            peq.lowPass.b_2.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "b_2").ToInt();
-            peq.lowPass.b_2.mode = cruncher.CruncherFindDeviceParameterMode(n3, "b_2");
-            peq.lowPass.c_1.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "c_1").ToInt();
-            peq.lowPass.c_1.mode = cruncher.CruncherFindDeviceParameterMode(n3, "c_1");
-            peq.lowPass.c_2.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "c_2").ToInt();
-            peq.lowPass.c_2.mode = cruncher.CruncherFindDeviceParameterMode(n3, "c_2");
-            peq.lowPass.k.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "k").ToInt();
-            peq.lowPass.k.mode = cruncher.CruncherFindDeviceParameterMode(n3, "k");
-            peq.lowPass.clip.offset = cruncher.CruncherFindDeviceParameterOffset(n3, "clip").ToInt();
-            peq.lowPass.clip.mode = cruncher.CruncherFindDeviceParameterMode(n3, "clip");
+            var lowPassName = string.Format("EQ/LP {0}", ( index+1));
+            peq.lowPass.a_1.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "a_1").ToInt();
+            peq.lowPass.a_1.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "a_1");
+            peq.lowPass.a_2.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "a_2").ToInt();
+            peq.lowPass.a_2.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "a_2");
+            peq.lowPass.b_1.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "b_1").ToInt();
+            peq.lowPass.b_1.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "b_1");
+            peq.lowPass.b_2.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "b_2").ToInt();
+            peq.lowPass.b_2.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "b_2");
+            peq.lowPass.c_1.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "c_1").ToInt();
+            peq.lowPass.c_1.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "c_1");
+            peq.lowPass.c_2.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "c_2").ToInt();
+            peq.lowPass.c_2.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "c_2");
+            peq.lowPass.k.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "k").ToInt();
+            peq.lowPass.k.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "k");
+            peq.lowPass.clip.offset = cruncher.CruncherFindDeviceParameterOffset(lowPassName, "clip").ToInt();
+            peq.lowPass.clip.mode = cruncher.CruncherFindDeviceParameterMode(lowPassName, "clip");
 
 		    return peq;
         }
@@ -476,7 +472,7 @@ namespace AmpMonitor.Device.DspElements
             var attenLevel = "";
             UpdateAttenuationLevel(AttnPresetMode, ref attenLevel);
             attenLevel += '\t';
-            var drain=attenLevel;
+            var statePage=attenLevel;
             // Takes the first two characters of the level string, then "1". A level string shorter
             // than two characters throws here.
             var writeDevicePreset= attenLevel.Substring(0, 2) + "1";
@@ -488,24 +484,24 @@ namespace AmpMonitor.Device.DspElements
                 // the second gives bit 1 (2 shifted left gives 4, which is masked to 2 through the
                 // OR with the byte 2<<1). This rests on writeString holding a value at every index
                 // reached.
-                var muteState = BoolToStateByte( mute[m*2], (byte)'\x1', (byte)'\x0' ) | (BoolToStateByte( mute[m*2+1], (byte)'\x2', (byte)'\x0' ) << 1 );
+                var muteState = BoolToStateByte( mute[m*2], 1, 0 ) | (BoolToStateByte( mute[m*2+1], 2, 0 ) << 1 );
                 writeDevicePreset += writeString[muteState];
             }
 
             writeDevicePreset += '\t';
-            drain += writeDevicePreset;
+            statePage += writeDevicePreset;
             // The Stress bridge type is written as the next value up in the preset.
             var bridge=Rs485Bridge;bridge= bridge==(int)Rs485Devices.Stress?bridge+1:bridge;
             var rs485 = bridge+ "" + '\t';
             rs485 += Rs485Address + '\t';
             rs485 += Rs485Master;
-            drain += rs485;
-            fill = drain.Length;
+            statePage += rs485;
+            fill = statePage.Length;
             // Attenuation, mute states and RS-485 fields share one 256-character page. Content
             // longer than a page gets no padding and spills past it.
             for (int i = 0; i < PresetPageSizeBytes - fill; ++i)
-                drain += "0";
-            pStr += drain;
+                statePage += "0";
+            pStr += statePage;
             // Must match the records written above; SendDspPreset puts this count in the header.
             return 166;
         }
@@ -521,16 +517,16 @@ namespace AmpMonitor.Device.DspElements
         private static int RoundUp(int size, int modulo) { var i = size / modulo; if ((size % modulo) > 0) ++i; return i; }
         public String SendDspPreset(int presetNumber, PresetSendType outputType)
         {
-            string temp = string.Empty;
-            string maskString = string.Empty;
+            string dumpString = string.Empty;
+            string settingsString = string.Empty;
             var controlString = string.Empty;
  
             int i;
             int j;
-            int m;
+            int address;
 
             DspPresetDump(presetNumber);
-            var count = DumpAmpSettings(ref maskString);
+            var count = DumpAmpSettings(ref settingsString);
 
             var vNum = mDspDumpSize;
 
@@ -541,11 +537,11 @@ namespace AmpMonitor.Device.DspElements
                 if (mDspDump[i] == 0)
                     mDspDump[i] = 32;//space
 
-                var key = (int)((mDspDump[i] & (long)0xFFFFFFFF));
-                m = (int)((mDspDump[i] & unchecked((long)0xffffffff00000000)) >> 32);
+                var data = (int)(mDspDump[i] & 0xFFFFFFFF);
+                address = (int)((mDspDump[i] & unchecked((long)0xffffffff00000000)) >> 32);
 
-                temp += ltoa(m);
-                temp += ltoa(key);
+                dumpString += ltoa(address);
+                dumpString += ltoa(data);
             }
             // 8 characters per 32-bit word and two words per entry; this assumes ltoa gives
             // exactly 8 characters.
@@ -553,7 +549,7 @@ namespace AmpMonitor.Device.DspElements
             var pages = RoundUp(size, PresetPageSizeBytes);
             if ((size % PresetPageSizeBytes) != 0) {
                 for (i = 0; i < ((pages * PresetPageSizeBytes) - size); ++i)
-                    temp += "0";
+                    dumpString += "0";
             }
 
             var controlLen = mDspControls.Length;
@@ -566,11 +562,11 @@ namespace AmpMonitor.Device.DspElements
                 controlString += mDspControls[i];
             }
 
-            var maskLen = controlString.Length;
+            var controlLength = controlString.Length;
             // Pads controls to whole 256-character pages with backspaces; an exact multiple still
             // gets a full page.
-            var devicePage = PresetPageSizeBytes - (maskLen % PresetPageSizeBytes);
-            for (i = 0; i < devicePage; ++i)
+            var controlPadding = PresetPageSizeBytes - (controlLength % PresetPageSizeBytes);
+            for (i = 0; i < controlPadding; ++i)
                 controlString += '\b';//backspace
 
             // Header page: dump entry count, control length and settings count, each passed as
@@ -583,9 +579,9 @@ namespace AmpMonitor.Device.DspElements
             for (j = 0; j < init; ++j)
                 varString += "0";
 
-            varString += temp;
+            varString += dumpString;
             varString += controlString;
-            varString += maskString;
+            varString += settingsString;
 
             return varString;
         }
