@@ -8,11 +8,11 @@ namespace AmpMonitor.Device
 	public class BandPassSettings
 	{
 		/// <summary>
-		/// Const fields are compile-time values, so this static initializer can use PScaleFactory
+		/// Const fields are compile-time values, so this static initializer can use PScaleFactor
 		/// even though it is declared below.
 		/// </summary>
-		public static float ScaleFactor = float.Parse(PScaleFactory);
-		const string PScaleFactory = "1";
+		public static float ScaleFactor = float.Parse(PScaleFactor);
+		const string PScaleFactor = "1";
 		const string PSampleRate = "48000";
 		const string PBlockSize = "16";
 		const string PRampTimeConstant = ".075";
@@ -35,16 +35,16 @@ namespace AmpMonitor.Device
 		public int Slope;
 		public int Type = 1;
 
-		public BandPassSettings(double freq, double g, bool isHighPass, int order, bool b)
+		public BandPassSettings(double freq, double gain, bool isHighPass, int order, bool bypass)
 		{
 			Frequency = freq;
-			Gain = g;
+			Gain = gain;
 
            
 			// LowPass is 1 unless a high-pass filter is requested.
 			LowPass = isHighPass ? 0 : 1;
 			Slope = order;
-			Bypass = b;
+			Bypass = bypass;
 		}
 	}
 }

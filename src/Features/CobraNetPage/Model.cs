@@ -20,7 +20,7 @@ namespace AmpMonitor.Features.CobraNetPage
         /// Indexed [sample rate, latency]; row 0 is 48K and row 1 is 24K, column is latency 0 to 2,
         /// e.g. [1,2] gives 1793.
         /// </summary>
-        private readonly int[,] GetModeRateControl =
+        private readonly int[,] ModeRateControls =
         {
             {
                 1024, 1280, 1536
@@ -221,7 +221,7 @@ namespace AmpMonitor.Features.CobraNetPage
         private void SetModeRateControl()
         {
             // SampleRate must be 0 or 1 and Latency 0 to 2, or the array index throws.
-            var value = GetModeRateControl[SampleRate.Value, Latency.Value];
+            var value = ModeRateControls[SampleRate.Value, Latency.Value];
 
             SetModeRate(value);
 

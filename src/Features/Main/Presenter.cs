@@ -128,7 +128,7 @@ namespace AmpMonitor.Features.Main
                 return false;
             }
             // The device is always reached on port 49152.
-            CommandBus.SetConnection(Model.IpAddress, 49152);
+            CommandBus.SetConnection(Model.IpAddress, Constants.DevicePort);
 
             // Nothing in this class sets mWait, so this is a fixed 500 ms pause that gives the
             // connection time to open before IsConnected is checked.
