@@ -31,13 +31,13 @@ namespace AmpMonitor.Features.MatrixRouter
             // leaves that column unchecked.
             var buttonIds = from output in Enumerable.Range(1, 32)
                             from input in Enumerable.Range(0, 26)
-                            let triplet = new { input, tagName = string.Format("{0}::{1}", output, input) }
-                            where triplet.input == Model.GetOutputValue(output)
-                            select triplet.tagName;
+                            let cell = new { input, tagName = string.Format("{0}::{1}", output, input) }
+                            where cell.input == Model.GetOutputValue(output)
+                            select cell.tagName;
 
-            foreach (var group in buttonIds)
+            foreach (var tagName in buttonIds)
             {
-                mButtonStore[group].IsChecked = true;
+                mButtonStore[tagName].IsChecked = true;
             }
         }
 
@@ -49,8 +49,8 @@ namespace AmpMonitor.Features.MatrixRouter
             CreateColumnTitles(root, 16, 16);
 
             // Column 0 holds the row titles; columns 1 to 32 are the outputs.
-            var x = new ColumnDefinition {MinWidth = 70};
-            root.ColumnDefinitions.Add(x);
+            var titleColumn = new ColumnDefinition {MinWidth = 70};
+            root.ColumnDefinitions.Add(titleColumn);
             for( var d = 1; d < 33; d++ )
             {
                 root.ColumnDefinitions.Add(new ColumnDefinition());
@@ -70,7 +70,7 @@ namespace AmpMonitor.Features.MatrixRouter
             }
         }
 
-        private static void CreateColumnTitles(Grid grid, int locals, int cns)
+        private static void CreateColumnTitles(Grid grid, int locals, int cobraNets)
         {
             var colPos = 0;
             for (var d = 0; d < locals; d++)
@@ -79,7 +79,7 @@ namespace AmpMonitor.Features.MatrixRouter
                 colPos++;
             }
 
-            for (var d = 0; d < cns; d++)
+            for (var d = 0; d < cobraNets; d++)
             {
                 CreateLabel(grid, (colPos + 1), 0, ("C"+(d + 1).ToString()));
                 colPos++;
@@ -87,7 +87,7 @@ namespace AmpMonitor.Features.MatrixRouter
 
         }
 
-        private static void CreateRowTitles(Grid grid, int locals, int cns)
+        private static void CreateRowTitles(Grid grid, int locals, int cobraNets)
         {
             //col 0 
             CreateLabel(grid, 0, 1, "Mute");
@@ -99,7 +99,7 @@ namespace AmpMonitor.Features.MatrixRouter
                 CreateLabel(grid, 0, (rowPos + 2), ("Local In " + (d + 1)));
                 rowPos++;
             }
-            for (var d = 0; d < cns; d++)
+            for (var d = 0; d < cobraNets; d++)
             {
                 CreateLabel(grid, 0, (rowPos + 2), ("CobraNet " + (d + 1)));
                 rowPos++;
@@ -127,9 +127,8 @@ namespace AmpMonitor.Features.MatrixRouter
         {
             for(var d = 0; d < (inputTotal -1); d++)
             {
-                var output1 = output;
                 var tagName = string.Format("{0}::{1}", output, d);
-                var button = CreateButton(output1);
+                var button = CreateButton(output);
                 button.Click += OnButtonClicked;
                 button.Tag = tagName;
 
