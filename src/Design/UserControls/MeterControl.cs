@@ -20,8 +20,8 @@ namespace AmpMonitor.Design.UserControls
             // to the full control size.
             const double ImageTrim = 4.0;
 
-            double h1 = h - ImageTrim;
-            double w1 = w - ImageTrim;
+            double bitmapHeight = h - ImageTrim;
+            double bitmapWidth = w - ImageTrim;
             mControlSize = new Size(w, h);
             
             mControlBrush = new LinearGradientBrush(
@@ -41,7 +41,7 @@ namespace AmpMonitor.Design.UserControls
             mSelectedPen.Freeze();
             
             // The bitmap is 72 DPI, so WPF sizes it by DPI when it is drawn.
-            mBitmap = new WriteableBitmap((int)w1, (int)h1, 72.0, 72.0, PixelFormats.Bgra32, null);
+            mBitmap = new WriteableBitmap((int)bitmapWidth, (int)bitmapHeight, 72.0, 72.0, PixelFormats.Bgra32, null);
         }
 
         /// <summary>
@@ -138,9 +138,9 @@ namespace AmpMonitor.Design.UserControls
             // The peak marker is never drawn below the current level.
             float pk = (float)GetPosition(Math.Max(Level, Peak));
             
-            const uint cc = 0x00000000;
+            const uint clear = 0x00000000;
             // Partly opaque black, so the gradient shows dimly through the rows above the level.
-            const uint on = 0xbb000000;
+            const uint dimmed = 0xbb000000;
 
             // Position 0 to 1 becomes a row counted from the top, rounded to the nearest row: with
             // height 111 and position 0.5, the top row is 56.
@@ -151,14 +151,14 @@ namespace AmpMonitor.Design.UserControls
             // down stays clear to show the bar.
             if (line == pkTop || line == (pkTop + 1))
             {
-                return cc;
+                return clear;
             }
             else if (line >= lvTop)
             {
-                return cc;
+                return clear;
             }
 
-            return on;
+            return dimmed;
         }
 
         private unsafe void SetBitmapLine(uint* buffer, 

@@ -6,7 +6,6 @@ namespace AmpMonitor.Features.MainDspPage
     /// <summary>
     ///   Interaction logic for View.xaml
     /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
     public partial class View : Window
     {
         public View()
