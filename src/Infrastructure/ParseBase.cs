@@ -30,8 +30,7 @@ namespace AmpMonitor.Infrastructure
                 position = position + 2;
             }
 
-            var newString = new string(charArray);
-            return newString;
+            return new string(charArray);
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace AmpMonitor.Infrastructure
 
         internal int ConvertFrom(string hexString)
         {
-            var value = int.Parse(hexString, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            return value;
+            return int.Parse(hexString, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
         }
 
         internal byte BoolToStateByte(bool state, byte trueByte, byte falseByte)
@@ -98,16 +96,14 @@ namespace AmpMonitor.Infrastructure
         /// </summary>
         internal double LevelToDecibles(int level)
         {
-            double returnVal = ((level/Max)*Range) + MinValue;
-            return returnVal;
+            return ((level/Max)*Range) + MinValue;
         }
 
         internal int DecibleToLevel(double db)
         {
             // Inverse of LevelToDecibles for db in range; 0 dB gives 207. Math.Abs makes values
             // below -51.75 mirror upward.
-            int returnVal = Convert.ToInt32((Math.Abs(MinValue - db)/Range)*Max);
-            return returnVal;
+            return Convert.ToInt32((Math.Abs(MinValue - db)/Range)*Max);
         }
     }
 }

@@ -117,11 +117,10 @@ namespace AmpMonitor.Infrastructure
 		private void ExecuteAction()
 		{
 			// The action runs on the creating thread: inline there, marshalled from any other.
-			var dispatcher = mDispatcher;
 
 			// Not on the Ui thread..
-			if (dispatcher != Dispatcher.CurrentDispatcher)
-				dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => mAction()));
+			if (mDispatcher != Dispatcher.CurrentDispatcher)
+				mDispatcher.Invoke(DispatcherPriority.Normal, new Action(() => mAction()));
 
 			// Is on Ui thread
 			else mAction();

@@ -73,9 +73,8 @@ namespace AmpMonitor.Features.SystemPage
         private void SetFirmwareInfo()
         {
             // The order is protocol.major.minor: protocol 2, major 1, minor 5 gives "2.1.5".
-            var temp = $"Firmware Version : {mFirmwareData[2]}.{mFirmwareData[0]}.{mFirmwareData[1]}   Processor : {mFirmwareData[3]}";
+            FirmwareInfo.UpdateValue = $"Firmware Version : {mFirmwareData[2]}.{mFirmwareData[0]}.{mFirmwareData[1]}   Processor : {mFirmwareData[3]}";
 
-            FirmwareInfo.UpdateValue = temp;
         }
 
         #region Get_Values

@@ -100,10 +100,9 @@ namespace AmpMonitor.Features.SystemPage
         private static int ConvertFrom(string hexString)
         {
             // Throws FormatException on a part that is not hex.
-            int num = int.Parse(hexString, System.Globalization.NumberStyles.HexNumber,
+            return int.Parse(hexString, System.Globalization.NumberStyles.HexNumber,
                 System.Globalization.CultureInfo.InvariantCulture);
 
-            return num;
         }
 
         /// <summary>

@@ -24,8 +24,7 @@ namespace AmpMonitor.Features.TestTone
 
 		private void LoadValues()
 		{
-			var dspProcessor = DspProcessor.GetInstance();
-			var sineGen = dspProcessor.SineGen;
+			var sineGen = DspProcessor.GetInstance().SineGen;
 			Frequency.UpdateValue = sineGen.Freq;
 			Gain.UpdateValue = sineGen.Gain;
 		}
@@ -36,16 +35,14 @@ namespace AmpMonitor.Features.TestTone
 		/// </summary>
 		private void SetFrequency()
 		{			
-			var dspProcessor = DspProcessor.GetInstance();
-			var sineGen = dspProcessor.SineGen;
+			var sineGen = DspProcessor.GetInstance().SineGen;
 			sineGen.Freq = Frequency.Value;
 			sineGen.CrunchFrequency();
 		}
 
 		private void SetGain()
 		{
-			var dspProcessor = DspProcessor.GetInstance();
-			var sineGen = dspProcessor.SineGen;
+			var sineGen = DspProcessor.GetInstance().SineGen;
 			sineGen.Gain = Gain.Value;
 			sineGen.CrunchGain();			
 		}
