@@ -18,7 +18,7 @@ namespace AmpMonitor.Device
     public class ConnectionManager : IConnectionManager
     {
         // Store our data
-        private ConcurrentQueue<byte> mDataStack = new ConcurrentQueue<byte>();
+        private ConcurrentQueue<byte> mDataQueue = new ConcurrentQueue<byte>();
 
         // Socket to handle Talking to the AP4100
         private CClientSocket mClientSocket;
@@ -26,7 +26,7 @@ namespace AmpMonitor.Device
         // Used to sync the Socket
         private object mSocketLock = new object();
 
-        // Used to wait for data to parse into dataStack
+        // Used to wait for data to parse into mDataQueue
         private AutoResetEvent mWait = new AutoResetEvent(false);
 
         public ConnectionManager()
@@ -38,7 +38,7 @@ namespace AmpMonitor.Device
         {
             // The byte queue is replaced on every connect, so any partial line from an earlier
             // connection is dropped.
-            this.mDataStack = new ConcurrentQueue<byte>();
+            this.mDataQueue = new ConcurrentQueue<byte>();
             if (this.mClientSocket != null)
             {
                 // Handlers are removed from the old socket before it disconnects, so it cannot
@@ -151,16 +151,16 @@ namespace AmpMonitor.Device
         {
             foreach (var b in socketData)
             {
-                this.mDataStack.Enqueue(b);
+                this.mDataQueue.Enqueue(b);
             }
 
             var decodeData = new List<byte>();
             byte dequeuedByte;
             // A line is taken off the queue only once a newline byte is present; a trailing
             // fragment stays queued for the next read.
-            while (this.mDataStack.Any(b => b == 0x0a))
+            while (this.mDataQueue.Any(b => b == 0x0a))
             {
-                if (!this.mDataStack.TryDequeue(out dequeuedByte))
+                if (!this.mDataQueue.TryDequeue(out dequeuedByte))
                 {
                     continue;
                 }

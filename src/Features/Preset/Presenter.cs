@@ -16,7 +16,7 @@ namespace AmpMonitor.Features.Preset
   {
     private readonly int mPollTime = 1000;
     private readonly AutoResetEvent wait = new AutoResetEvent(false);
-    private int Preset_PageSize_Bytes = 256;
+    private int mPresetPageSizeBytes = 256;
     /// <summary>
     /// Milliseconds before a device recall is treated as finished and the buttons are enabled
     /// again.
@@ -92,11 +92,11 @@ namespace AmpMonitor.Features.Preset
         return;
 
       var processor = DspProcessor.GetInstance();
-      var p = processor.SendDspPreset(Model.SelectedPreset.Value, PresetSendType.SendToSocket);
-      if (string.IsNullOrEmpty(p))
+      var presetData = processor.SendDspPreset(Model.SelectedPreset.Value, PresetSendType.SendToSocket);
+      if (string.IsNullOrEmpty(presetData))
         return;
       
-      ProcessPresetData(p);
+      ProcessPresetData(presetData);
     }
 
     public void OnRecallDsp()
@@ -133,7 +133,7 @@ namespace AmpMonitor.Features.Preset
         return;
 
       var processor = DspProcessor.GetInstance();
-      var p = processor.SendDspPreset(Model.SelectedPreset.Value, PresetSendType.SendToFile);
+      var presetData = processor.SendDspPreset(Model.SelectedPreset.Value, PresetSendType.SendToFile);
 
       // Save file ask for new preset info
       var saveFileDialog = new SaveFileDialog
@@ -150,8 +150,8 @@ namespace AmpMonitor.Features.Preset
           var filePath = saveFileDialog.FileName;
           // Writes the whole preset plus CRLF, which is why ProcessPresetData strips two
           // characters from lengths that are not whole pages.
-          File.WriteAllText(filePath, p + "\r\n");
-          WritePresetToFile(p);
+          File.WriteAllText(filePath, presetData + "\r\n");
+          WritePresetToFile(presetData);
       }
     }
 
@@ -220,12 +220,12 @@ namespace AmpMonitor.Features.Preset
         using (var file = new StreamWriter(GetNextFilename()))
         {
             // Round up the number of preset pages to send
-            var presetPages = RoundUp(presetData.Length, Preset_PageSize_Bytes);
+            var presetPages = RoundUp(presetData.Length, mPresetPageSizeBytes);
 
             for (var messageIndex = 0; messageIndex < presetPages; messageIndex++)
             {
-                var dataBuffer = messageIndex * Preset_PageSize_Bytes;
-                var substring = presetData.Substring(dataBuffer, Preset_PageSize_Bytes);
+                var pageStart = messageIndex * mPresetPageSizeBytes;
+                var substring = presetData.Substring(pageStart, mPresetPageSizeBytes);
                 file.WriteLine(substring);
             }
         }
@@ -250,11 +250,11 @@ namespace AmpMonitor.Features.Preset
         // strip CR/LF off the end if the file was modified
         var tempLength = preset.Length;
 
-        if (tempLength%Preset_PageSize_Bytes != 0)
+        if (tempLength%mPresetPageSizeBytes != 0)
           tempLength -= 2;
 
         // Round up the number of preset pages to send
-        var presetPages = RoundUp(tempLength, Preset_PageSize_Bytes);
+        var presetPages = RoundUp(tempLength, mPresetPageSizeBytes);
 
         // Round up the number of messages to send
         var messagesToSend = RoundUp(presetPages, messageLength);
@@ -278,9 +278,9 @@ namespace AmpMonitor.Features.Preset
                                    string.Format("{0:000}", packetPages) +
                                    string.Format("{0:000}", adjustedMessageLength);
 
-          var dataBuffer = messageIndex * Preset_PageSize_Bytes * messageLength;
-          var adjustedBufferSize = Preset_PageSize_Bytes * adjustedMessageLength;
-          var substring = preset.Substring(dataBuffer, adjustedBufferSize);
+          var pageStart = messageIndex * mPresetPageSizeBytes * messageLength;
+          var adjustedBufferSize = mPresetPageSizeBytes * adjustedMessageLength;
+          var substring = preset.Substring(pageStart, adjustedBufferSize);
 
           packetPresetString += substring;
           CommandBus.Execute(new PresetCommand(packetPresetString));
