@@ -76,19 +76,19 @@ namespace AmpMonitor.Design.UserControls
 
             // Glow brush at one eighth of the colour's alpha; for a lit LED 255/8 gives 31 in
             // integer arithmetic.
-            Brush b = new SolidColorBrush(
+            Brush glowBrush = new SolidColorBrush(
                 Color.FromArgb(
                     (byte) (ledColor.A/8),
                     ledColor.R,
                     ledColor.G,
                     ledColor.B
                     ));
-            b.Freeze();
+            glowBrush.Freeze();
             // Three overlapping halo rings of radius 6, 7 and 8 stack the faint glow so it
             // thickens toward the centre.
-            dc.DrawEllipse(b, null, p, width/2 - 1, height/2 - 1);
-            dc.DrawEllipse(b, null, p, width/2, height/2);
-            dc.DrawEllipse(b, null, p, width/2 + 1, height/2 + 1);
+            dc.DrawEllipse(glowBrush, null, p, width/2 - 1, height/2 - 1);
+            dc.DrawEllipse(glowBrush, null, p, width/2, height/2);
+            dc.DrawEllipse(glowBrush, null, p, width/2 + 1, height/2 + 1);
             dc.DrawEllipse(new SolidColorBrush(ledColor), mSelectedPen, p, width/2 - 3, height/2 - 3);
         }
     }

@@ -416,7 +416,7 @@ namespace AmpMonitor.Device.DspElements
 		  {
             // Indexed by a 0-3 state built from a pair of mute flags; states 2 and 3 map to "2"
             // and "3".
-            string[] writeString = new[] { "0", "1", "2", "3", "2", "3" };
+            string[] muteStateText = new[] { "0", "1", "2", "3", "2", "3" };
 
             for (int j=0; j<NumTransmitters; j++) {
                 // Five slots per transmitter, so transmitter 2 uses slots 10-14.
@@ -465,8 +465,8 @@ namespace AmpMonitor.Device.DspElements
             }
             var fill=pStr.Length;
             //page padding
-            var pagepadd = PresetPageSizeBytes-(fill%PresetPageSizeBytes);
-            for (var i = 0;i < pagepadd;i++)
+            var pagePadding = PresetPageSizeBytes-(fill%PresetPageSizeBytes);
+            for (var i = 0;i < pagePadding;i++)
                 pStr+= '0';
             //device state locals
             var attenLevel = "";
@@ -482,10 +482,10 @@ namespace AmpMonitor.Device.DspElements
             for (int m = 0; m < 4; m++ ) {
                 // Each pair of output mutes becomes a 0-3 state: the first flag gives bit 0 and
                 // the second gives bit 1 (2 shifted left gives 4, which is masked to 2 through the
-                // OR with the byte 2<<1). This rests on writeString holding a value at every index
+                // OR with the byte 2<<1). This rests on muteStateText holding a value at every index
                 // reached.
                 var muteState = BoolToStateByte( mute[m*2], 1, 0 ) | (BoolToStateByte( mute[m*2+1], 2, 0 ) << 1 );
-                writeDevicePreset += writeString[muteState];
+                writeDevicePreset += muteStateText[muteState];
             }
 
             writeDevicePreset += '\t';
